@@ -181,7 +181,6 @@ namespace ZALLAFEN.DXWebForm.Engine.Utilities
                 if (ctrl == null)
                     throw new Exception("Unable to find Editor Control");
                 
-                // A Date editor matches none of these branches, so its value comes back as null.
                 if (EditorType == GridEditType.Spin)
                     return ((ASPxSpinEdit)ctrl).Value;
                 else if (EditorType == GridEditType.ComboBox)
@@ -190,6 +189,8 @@ namespace ZALLAFEN.DXWebForm.Engine.Utilities
                     return ((ASPxTextBox)ctrl).Value;
                 else if (EditorType == GridEditType.CheckBox)
                     return ((ASPxCheckBox)ctrl).Value;
+                else if (EditorType == GridEditType.Date)
+                    return ((ASPxDateEdit)ctrl).Value;
                 else
                     return null;
             }
