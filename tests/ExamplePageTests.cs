@@ -80,12 +80,19 @@ namespace ZALLAFEN.DXWebForm.Engine.Tests
         }
 
         /// <summary>
-        /// Opens the page in this session and posts a client callback with its view state.
+        /// Starts the session, whose first request is redirected, and gives the page.
         /// </summary>
-        public string Callback(string parameter, string name)
+        public string Open(string forwardedFor)
         {
             Send(null, null);
-            string page = Text(null, null);
+            return Text(null, forwardedFor);
+        }
+
+        /// <summary>
+        /// Posts a client callback with the view state of a page of this session.
+        /// </summary>
+        public string Callback(string page, string parameter, string name)
+        {
             Dictionary<string, string> form = new Dictionary<string, string>
             {
                 { "__VIEWSTATE", Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)").Groups[1].Value },
@@ -119,9 +126,7 @@ namespace ZALLAFEN.DXWebForm.Engine.Tests
         [Fact]
         public void NoteTextGoesThroughTheSession()
         {
-            ExampleClient session = new ExampleClient(server);
-            session.Send(null, null);
-            string page = session.Text(null, null);
+            string page = new ExampleClient(server).Open(null);
 
             Assert.Contains("note: script|ShowNote('info', 'Note', 'Example',true);", page);
             Assert.Contains("note text: Remember to save", page);
@@ -131,9 +136,8 @@ namespace ZALLAFEN.DXWebForm.Engine.Tests
         public void ClientAddressIsFirstForwardedElseRemote()
         {
             ExampleClient session = new ExampleClient(server);
-            session.Send(null, null);
 
-            Assert.Contains("ip: 10.1.2.3<", session.Text(null, "10.1.2.3, 10.0.0.1"));
+            Assert.Contains("ip: 10.1.2.3<", session.Open("10.1.2.3, 10.0.0.1"));
             Assert.Contains("ip: 127.0.0.1<", session.Text(null, null));
         }
 
@@ -141,10 +145,11 @@ namespace ZALLAFEN.DXWebForm.Engine.Tests
         public void CallbackClosesOrSavesTheEditedField()
         {
             ExampleClient session = new ExampleClient(server);
+            string page = session.Open(null);
 
-            Assert.EndsWith("|script|closeWindow('close');", session.Callback("close", null));
-            Assert.EndsWith("|script|window.parent.hdnField.Set('PopupResult', 'Bob');window.parent.popupWin.Hide();", session.Callback("dialogSave", "Bob"));
-            Assert.EndsWith("|error|Name is required", session.Callback("dialogSave", ""));
+            Assert.EndsWith("|script|closeWindow('close');", session.Callback(page, "close", null));
+            Assert.EndsWith("|script|window.parent.hdnField.Set('PopupResult', 'Bob');window.parent.popupWin.Hide();", session.Callback(page, "dialogSave", "Bob"));
+            Assert.EndsWith("|error|Name is required", session.Callback(page, "dialogSave", ""));
         }
     }
 }
