@@ -1,8 +1,6 @@
 using System.Web.UI;
 using System;
 using System.Collections.Generic;
-using System.Web;
-using System.Web.UI.WebControls;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxGridView;
 using ZALLAFEN.Core.Engine.UI;

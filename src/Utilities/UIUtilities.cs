@@ -1,20 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
-using System.Diagnostics;
 using System.Web;
-using System.Web.SessionState;
 using System.Web.UI;
-using System.Web.UI.HtmlControls;
-using System.Web.UI.WebControls;
-using System.Web.UI.WebControls.WebParts;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxClasses;
-using ZALLAFEN.Core.Engine;
-using System.Security.Principal;
 using DevExpress.Web.ASPxGridView;
 using ZALLAFEN.DXWebForm.Engine.Interfaces;
-
 
 namespace ZALLAFEN.DXWebForm.Engine.Utilities
 {
