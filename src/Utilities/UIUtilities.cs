@@ -119,7 +119,6 @@ namespace ZALLAFEN.DXWebForm.Engine.Utilities
             // The note text goes through the session instead of the script string; only the type,
             // titles and enabled flag are sent to ShowNote.
             page.Session["NoteText"] = content;
-            string url = page.ResolveUrl("~/Forms/");
             string retVal = "script|ShowNote('" + HttpUtility.JavaScriptStringEncode(noteType) + "', '" + HttpUtility.JavaScriptStringEncode(title) + "', '" + HttpUtility.JavaScriptStringEncode(subTitle) + "'," + enabled.ToString().ToLower() + ");";
             return retVal;
         }
