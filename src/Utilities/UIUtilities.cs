@@ -46,7 +46,7 @@ namespace ZALLAFEN.DXWebForm.Engine.Utilities
             {
                 // The escaped markers become real line breaks again before JavaScript encoding, so
                 // the alert shows separate lines.
-                retVal = "script|" + "alert('" + HttpUtility.JavaScriptStringEncode(retStr.Replace("\\n", "\n")) + "');";
+                retVal = "script|alert('" + HttpUtility.JavaScriptStringEncode(retStr.Replace("\\n", "\n")) + "');";
                 retVal = retVal + focusControl.ClientInstanceName + ".Focus()";
             }
 
@@ -67,7 +67,7 @@ namespace ZALLAFEN.DXWebForm.Engine.Utilities
                 {
                     // Inside a callback a normal Response.Redirect cannot navigate the page, so
                     // the DevExpress callback redirect is used.
-                    DevExpress.Web.ASPxClasses.ASPxWebControl.RedirectOnCallback(redirectUrl);
+                    ASPxWebControl.RedirectOnCallback(redirectUrl);
                 }
                 else
                 {
@@ -146,15 +146,13 @@ namespace ZALLAFEN.DXWebForm.Engine.Utilities
                 // leaves e.Result unchanged.
                 if (e.Parameter.Equals("close"))
                 {
-                    bool result = ((IBaseControl)control).Cancel();
-                    if (result == true)
+                    if (((IBaseControl)control).Cancel())
                         e.Result = "script|closeWindow('close');";
                 }
 
                 if (e.Parameter.Equals("dialogClose"))
                 {
-                    bool result = ((IBaseControl)control).Cancel();
-                    if (result == true)
+                    if (((IBaseControl)control).Cancel())
                         e.Result = UIUtilities.FormulatePopupClose("");
                 }
 
